@@ -30,8 +30,10 @@ public class UIWidget : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-	public string text = "";
+	public string textField = "";
 	public int fontSize = 16;
+
+	public string text { get { return textField; } set { textField = value; } }
 
 	/// <summary>The line count times the font size.</summary>
 	public override int height { get { return (text ?? "").Split('\n').Length * fontSize; } }
@@ -72,7 +74,21 @@ public class UIButton : UIButtonColor { }
 
 public class UIScrollBar : MonoBehaviour
 {
-	public float value;
+	public float valueField;
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	/// <summary>Setting the value calls the onChange handlers.</summary>
+	public float value
+	{
+		get { return valueField; }
+		set
+		{
+			valueField = value;
+			foreach (EventDelegate del in onChange.ToList())
+				del.Execute();
+		}
+	}
+
 	public override string Describe() { return "UIScrollBar value=" + value; }
 }
 

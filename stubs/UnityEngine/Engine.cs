@@ -118,7 +118,10 @@ namespace UnityEngine
 				return false;
 			try
 			{
-				object result = m.Invoke(c, m.GetParameters().Length == 1 ? new[] { value } : null);
+				ParameterInfo[] ps = m.GetParameters();
+				if (ps.Length == 1 && value is IConvertible && !ps[0].ParameterType.IsInstanceOfType(value))
+					value = Convert.ChangeType(value, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+				object result = m.Invoke(c, ps.Length == 1 ? new[] { value } : null);
 				if (result is IEnumerator routine && c is MonoBehaviour mb)
 					StartCoroutine(mb, routine);
 			}
@@ -332,8 +335,11 @@ namespace UnityEngine
 		{
 			if (down && buttons.Add(button))
 				buttonsDown.Add(button);
-			if (!down && buttons.Remove(button))
+			if (!down)
+			{
+				buttons.Remove(button);
 				buttonsUp.Add(button);
+			}
 		}
 
 		public static void SetKey(KeyCode key, bool down)

@@ -286,7 +286,7 @@ public class MainBox : MonoBehaviour {
 	}
 
 
-	public void ChangeTexture( Material matDown, Material matUp )
+	public void ChangeTexture( Material matUp, Material matDown )
 	{
 		// Only the lower material's name is recorded, so the upper material is not saved.
 		material = matDown.name;

@@ -177,7 +177,7 @@ public static class Player
 		Transform t = go.transform;
 		string parts = string.Join(" | ", go.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.Describe()));
 		output.WriteLine(new string(' ', depth * 2) + go.name + (go.activeSelf ? "" : " [inactive]") + " pos=" + t.position
-			+ " z=" + t.localEulerAngles.z.ToString("0.#", CultureInfo.InvariantCulture) + " scale=" + t.localScale + (parts.Length > 0 ? " | " + parts : ""));
+			+ (t.localEulerAngles.x != 0 || t.localEulerAngles.y != 0 ? " rot=" + t.localEulerAngles : " z=" + t.localEulerAngles.z.ToString("0.#", CultureInfo.InvariantCulture)) + " scale=" + t.localScale + (parts.Length > 0 ? " | " + parts : ""));
 		foreach (Transform child in t)
 			Show(child.gameObject, depth + 1, output);
 	}

@@ -245,7 +245,7 @@ public static class Scenes
 		GameEditorLogic logic = Clips(Add<GameEditorLogic>(Obj("GameLogic")));
 		logic.materials = Mats(boxMaterials.Concat(capturedLow));
 		logic.capturedMaterialsUp = Mats(capturedUp);
-		logic.cubeMaps = Mats(new[] { "matCubeOut", "matCubeHeroes", "matCubeWhite", "matCubeBlack", "matCubeNiagara" });
+		logic.cubeMaps = Mats(new[] { "matCubeOut", "matCubeBlack", "matCubeHeroes", "matCubeWhite", "matCubeNiagara" });
 		logic.floorMaterials = Mats(new[] { "floor_1", "floor_2", "floor_3" });
 		logic.gridTextures = new Texture[] { Tex("grid_1"), Tex("grid_2"), Tex("grid_3") };
 		logic.defaultTexture = Tex("default");
@@ -254,7 +254,7 @@ public static class Scenes
 		logic.qboxInst = QBox<MainBox>(typeof(BoxTriangle), typeof(GizmoMoveController), true);
 
 		GameObject main = Camera("Main Camera", true, 0, 0, -10, Obj("CameraSpin"));
-		Add<Skybox>(main).material = logic.cubeMaps[1];
+		Add<Skybox>(main).material = logic.cubeMaps[2];
 		Camera("Camera", false);
 		Add<Camera3DController>(Obj("Camera3DDrag"));
 		GameObject playArea = Obj("PlayArea", null, 0, 0, 1);

@@ -89,7 +89,7 @@ namespace SimpleJSON
 
 		public override int Count { get { return items.Count; } }
 		public override IEnumerator GetEnumerator() { return items.Select(p => p.Value).GetEnumerator(); }
-		public override string ToString() { return "{" + string.Join(", ", items.Select(p => Quote(p.Key) + ":" + p.Value)) + "}"; }
+		public override string ToString() { return "{" + string.Join(", ", items.Select(p => Quote(p.Key) + ":" + p.Value.ToString())) + "}"; }
 	}
 
 	class JSONLazyCreator : JSONNode

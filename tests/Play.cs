@@ -18,6 +18,7 @@ public static class Play
 		Array.Clear(LevelData.stars);
 		Array.Clear(PuzzleData.stars);
 		WebCamTexture.source = null;
+		Localization.language = "English";
 		Assert.True(Engine.LoadScene(scene));
 		Engine.Frames(2);
 	}

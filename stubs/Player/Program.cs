@@ -104,10 +104,15 @@ public static class Player
 		string[] parts = path.TrimStart('/').Split('/');
 		GameObject go = Named(Engine.Roots, parts[0]).FirstOrDefault();
 		if (go == null && !path.StartsWith("/"))
-			go = Named(Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Transform>().Select(t => t.gameObject)), parts[0]).FirstOrDefault();
+			go = Named(Engine.Roots.SelectMany(All), parts[0]).FirstOrDefault();
 		for (int i = 1; i < parts.Length && go != null; i++)
 			go = Named(go.transform.Cast<Transform>().Select(t => t.gameObject), parts[i]).FirstOrDefault();
 		return go;
+	}
+
+	static IEnumerable<GameObject> All(GameObject go)
+	{
+		return new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(t => All(t.gameObject)));
 	}
 
 	static object Argument(string word, Type type)
@@ -118,6 +123,11 @@ public static class Player
 			if (go == null)
 				throw new ArgumentException("no object " + word);
 			return type == typeof(Transform) ? (object)go.transform : go;
+		}
+		if (type == typeof(Vector3))
+		{
+			float[] v = word.Split(',').Select(Number).ToArray();
+			return new Vector3(v[0], v[1], v[2]);
 		}
 		if (type == typeof(object))
 		{

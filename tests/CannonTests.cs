@@ -1,0 +1,128 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The cannon game's jobs A1–A6 and the games menu M1.</summary>
+public class CannonTests
+{
+	static void Center(int item) { Play.Run("call Grid UICenterOnChild CenterOn ItemLevel(Clone)#" + item, "frames 1"); }
+	static void PressPlay(int frames) { Play.Run("call GameLogic AngryQBoxLogic PlayPressed", "frames " + frames); }
+	static void Fire(int frames) { Play.Run("down", "frames 1", "up", "frames " + frames); }
+	static void Aim(float angle) { Player.Find("Cannon").transform.localEulerAngles = new Vector3(0, 0, angle); }
+	static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
+	static float CameraX() { return Player.Find("Main Camera").transform.position.x; }
+	static bool Gold(string path) { return Player.Find(path + "/Gold").activeSelf; }
+
+	static void StartLevel1()
+	{
+		Play.Start("AngryQBox");
+		Center(0);
+		PressPlay(170);
+	}
+
+	[Fact]
+	public void A1_TheListPreviewsAndALockedLevelSnapsBack()
+	{
+		Play.Start("AngryQBox");
+		Assert.Equal("Level 13", Play.Get<UILabel>("ItemLevel(Clone)#12/LevelNumber").text);
+		Assert.Equal("Plane", Play.Get<UILabel>("ItemLevel(Clone)#12/LevelName").text);
+		Assert.False(Play.Get<UISprite>("ItemLevel(Clone)#0/GoldZone/GoldBox1/Gold").enabled);
+		Assert.False(Player.Find("PlayButton").activeSelf);
+		Center(5);
+		Assert.Equal("ItemLevel(Clone)", Player.Find("SmoBoxPanel").transform.parent.name);
+		Assert.Equal("Cake", Player.Find("SmoBoxPanel").transform.parent.FindChild("LevelName").GetComponent<UILabel>().text);
+		Assert.Equal(2, Player.Find("SmoBoxPanel").transform.childCount);
+		Assert.Equal(1f, Play.Get<UIPanel>("ItemLevel(Clone)#0/GoldZone").alpha);
+		Assert.True(Player.Find("PlayButton").activeSelf);
+	}
+
+	[Fact]
+	public void A2_PlayPutsTheModelOnTheGroundPansAndArms()
+	{
+		Play.Start("AngryQBox");
+		Center(0);
+		PressPlay(60);
+		Assert.InRange(CameraX(), 4f, 8f);
+		Play.Run("frames 110");
+		Assert.Equal(0f, CameraX(), 3);
+		Assert.Equal(12f, Boxes().Min(b => b.transform.position.x), 3);
+		Assert.Equal(-7f, Boxes().Min(b => b.transform.FindChild("Hinge1").FindChild("Triangle1").GetComponent<PolygonCollider2D>().bounds.min.y), 3);
+		Assert.True(Gold("Live1") && Gold("Live2") && Gold("Live3"));
+		Assert.False(Player.Find("Panel").activeSelf);
+		Fire(1);
+		Assert.Equal(3, Boxes().Length);
+	}
+
+	[Fact]
+	public void A3_AShotLeavesTheMuzzleAlongTheCannonAndTheCameraFollowsThenDrags()
+	{
+		StartLevel1();
+		Aim(60);
+		Fire(0);
+		GameObject shot = Boxes().Last();
+		Assert.Equal("black", shot.GetComponent<MainBoxDummy>().transform.FindChild("Hinge1").FindChild("Triangle1").renderer.sharedMaterial.name);
+		Vector2 velocity = shot.transform.FindChild("Hinge1").FindChild("Triangle1").rigidbody2D.velocity;
+		Assert.Equal(60f, Mathf.Atan2(velocity.y, velocity.x) * Mathf.Rad2Deg, 0);
+		Play.Run("frames 100");
+		Assert.Equal(12f, CameraX(), 3);
+		for (int drag = 0; drag < 3; drag++)
+			Play.Run("mouse 0 400", "down", "frames 1", "mouse 1000 400", "frames 1", "up", "frames 1");
+		Assert.Equal(-10f, CameraX(), 3);
+	}
+
+	[Fact]
+	public void A4_FastHitsBreakEveryBoxAndWinSavesStarsAndUnlocks()
+	{
+		StartLevel1();
+		Fire(40);
+		Assert.Single(Boxes());
+		Assert.True(Player.Find("ParticleQbox(Clone)"));
+		Assert.Equal("Level clear!", Play.Get<UILabel>("WinPanel/Label").text);
+		SimpleJSON.JSONNode saved = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Play.Data, "LevelData.dat")));
+		Assert.Equal(3, saved["level1"].AsInt);
+		Assert.Equal(2, saved["currentLevel"].AsInt);
+		Assert.True(Play.Get<UISprite>("ItemLevel(Clone)#0/GoldZone/GoldBox3/Gold").enabled);
+		Play.Run("frames 100");
+		PressPlay(1);
+		Assert.True(Player.Find("Panel").activeSelf);
+	}
+
+	[Fact]
+	public void A5_AShotThatBreaksNothingCostsALifeAndThreeLose()
+	{
+		StartLevel1();
+		Aim(170);
+		for (int shot = 1; shot <= 3; shot++)
+		{
+			Fire(100);
+			PressPlay(40);
+			Assert.Equal(shot < 2, Gold("Live2"));
+		}
+		Assert.Equal("You lost!", Play.Get<UILabel>("WinPanel/Label").text);
+		Assert.False(Gold("Live1"));
+	}
+
+	[Fact]
+	public void A6_GoBackGoesFromPlayToTheListAndFromTheListToTheMenu()
+	{
+		StartLevel1();
+		Play.Run("call GameLogic AngryQBoxLogic GoBack", "frames 1");
+		Assert.True(Player.Find("Panel").activeSelf);
+		Assert.False(Gold("Live1"));
+		Play.Run("call GameLogic AngryQBoxLogic GoBack", "frames 1");
+		Assert.Equal("MenuGames", Application.loadedLevelName);
+	}
+
+	[Theory]
+	[InlineData("call MenuGamesLogic MenuGamesLogic GotoAngryQBox", "AngryQBox")]
+	[InlineData("call MenuGamesLogic MenuGamesLogic GotoPuzzleQBox", "PuzzleQBoxScene")]
+	[InlineData("call MenuGamesLogic MenuGamesLogic GotoMenu", "Menu")]
+	[InlineData("key Escape down", "Menu")]
+	public void M1_TheGamesMenuLeadsToEachGameAndBack(string command, string scene)
+	{
+		Play.Start("MenuGames");
+		Play.Run(command, "frames 1", "key Escape up");
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+}

@@ -243,7 +243,7 @@ public class GamePuzzleLogic : MonoBehaviour {
 
 	public void HideHelp(){
 		GameObject.Find("UIHelp").SetActive(false);
-		GameObject.Find("UILogic").GetComponent<UILogic>().ShowInterface();
+		GameObject.Find("UILogic").GetComponent<UIPuzzleLogic>().ShowInterface();
     }
 
 	/// <summary>

@@ -41,7 +41,7 @@ public class EditorTests
 		Place(2, 666, 461);
 		Assert.Equal(new Vector3(1.5f, 1.5f, -0.2f), Boxes()[0].transform.position);
 		Assert.Equal("1", Count(2));
-		Assert.Equal(1.5f - 1.99f - 0.5f, Player.Find("suelo").transform.position.y, 3);
+		Assert.Equal(1.5f - 1.99f / 2 - 0.5f, Player.Find("suelo").transform.position.y, 3);
 		Place(0, 1020, 400);
 		Assert.Single(Boxes());
 		Assert.Equal("0", Count(0));
@@ -87,9 +87,9 @@ public class EditorTests
 		Play.Run("frames 30", "send " + gizmo + " OnMouseDown", "mouse 800 461", "send " + gizmo + " OnMouseDrag");
 		Assert.Equal(0f, hinge2.localEulerAngles.z, 2);
 		Play.Run("mouse 580 461", "send " + gizmo + " OnMouseDrag", "send " + gizmo + " OnMouseUp", "frames 30");
-		Assert.Equal(225f, hinge2.localEulerAngles.z, 2);
+		Assert.Equal(270f, hinge2.localEulerAngles.z, 2);
 		Play.Run("call qBox(Clone) MainBox NextRotation true", "frames 30");
-		Assert.Equal(315f, hinge2.localEulerAngles.z, 2);
+		Assert.Equal(0f, hinge2.localEulerAngles.z, 2);
 		Assert.Equal(90f, Boxes()[0].transform.FindChild("Hinge1").localEulerAngles.z, 2);
 	}
 
@@ -160,7 +160,7 @@ public class EditorTests
 		Assert.True(Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y < 0);
 		Call("SwitchPhysics");
 		Assert.Single(Boxes());
-		Assert.Equal(1.5f, Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y, 3);
+		Assert.Equal(1.995f, Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y, 3);
 	}
 
 	[Fact]

@@ -103,8 +103,8 @@ public static class Scenes
 	static readonly Vector3[] highTriangle = { new Vector3(0, 0, 0), new Vector3(-1, -1, 0), new Vector3(-1, 0, 0) };
 
 	/// <summary>
-	/// The qBox prefab: a unit square below and right of its origin, whose two halves turn on hinges at its top
-	/// right corner; Hinge1/Triangle1 is the low half, Hinge2/Triangle2 the high half.
+	/// The qBox prefab: a unit square about its origin, whose two halves turn on hinges at its top right corner;
+	/// Hinge1/Triangle1 is the low half, Hinge2/Triangle2 the high half.
 	/// </summary>
 	static GameObject QBox<TBox>(Type triangleScript, Type moveScript, bool editor) where TBox : Component
 	{
@@ -115,7 +115,7 @@ public static class Scenes
 		for (int i = 1; i <= 2; i++)
 		{
 			Vector3[] mesh = i == 1 ? lowTriangle : highTriangle;
-			hinges[i] = Obj("Hinge" + i, box, 1, 0, 0);
+			hinges[i] = Obj("Hinge" + i, box, 0.5f, 0.5f, 0);
 			Add<Hinge>(hinges[i]);
 			GameObject triangle = Obj("Triangle" + i, hinges[i]);
 			Renderer(triangle, null, mesh);
@@ -141,7 +141,7 @@ public static class Scenes
 		{
 			foreach (string side in new[] { "RotLeftGizmo", "RotRightGizmo" })
 			{
-				GameObject gizmo = Obj(side, box, side == "RotLeftGizmo" ? 0.2f : 0.8f, -0.5f, -0.5f);
+				GameObject gizmo = Obj(side, box, side == "RotLeftGizmo" ? -0.3f : 0.3f, 0, -0.5f);
 				gizmo.transform.localScale = new Vector3(0.3f, 0.3f, 1);
 				Renderer(gizmo);
 				Add<BoxCollider2D>(gizmo);
@@ -358,7 +358,7 @@ public static class Scenes
 		main.camera.orthographic = false;
 		Add<TweenPosition>(main).enabled = false;
 		Add<CameraViewDrag>(main);
-		GameObject cannon = Obj("Cannon", null, -2, -6.2f, 0);
+		GameObject cannon = Obj("Cannon", null, -2, -6.5f, 0);
 		cannon.transform.localEulerAngles = new Vector3(0, 0, 5);
 		Obj("CannonPunta", cannon, 2, 0, 0);
 		GameObject ui = UIRoot();
@@ -375,7 +375,7 @@ public static class Scenes
 		PuzzleQBoxLogic puzzle = Clips(Add<PuzzleQBoxLogic>(Obj("PuzzleQBoxLogic")));
 		puzzle.itemLevelInst = ItemLevel();
 		Camera("Main Camera", true);
-		GameObject playArea = Obj("PlayArea", null, 0, 0, 1);
+		GameObject playArea = Obj("PlayArea", null, -1, 0, 1);
 		Renderer(playArea, new Material("grid") { mainTexture = Tex("grid") });
 		Add<BoxCollider2D>(playArea);
 		Add<PlayPuzzleArea>(playArea);

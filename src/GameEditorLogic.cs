@@ -1360,9 +1360,7 @@ public class GameEditorLogic : MonoBehaviour
 			qbox.transform.localPosition = new Vector3 (i_node ["positionx"].AsFloat, i_node ["positiony"].AsFloat, i_node ["positionz"].AsFloat);
 		
 			qbox.transform.FindChild ("Hinge1").localEulerAngles = new Vector3 (0, 0, i_node ["hinge1Angle"].AsFloat);
-			// This reads the key "hinge12ngle", while ForceRotation below reads "hinge2Angle"; the
-			// two must match the keys written by GetSerializableData.
-			qbox.transform.FindChild ("Hinge2").localEulerAngles = new Vector3 (0, 0, i_node ["hinge12ngle"].AsFloat);
+			qbox.transform.FindChild ("Hinge2").localEulerAngles = new Vector3 (0, 0, i_node ["hinge2Angle"].AsFloat);
 		
 			qbox.GetComponent<MainBox> ().ChangeTexture (GetMaterialUpByName ((string)i_node ["material"]), GetMaterialLowByName ((string)i_node ["material"]));
 		

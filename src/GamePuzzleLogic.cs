@@ -422,7 +422,7 @@ public class GamePuzzleLogic : MonoBehaviour {
 			boxInstance.GetComponent<MainPuzzleBox>().ChangeSize(node["scale"].AsInt);
 			boxInstance.transform.localPosition = new Vector3(node["positionx"].AsFloat, node["positiony"].AsFloat, node["positionz"].AsFloat);
 			boxInstance.transform.FindChild("Hinge1").localEulerAngles = new Vector3(0, 0, node["hinge1Angle"].AsFloat);
-			boxInstance.transform.FindChild("Hinge2").localEulerAngles = new Vector3(0, 0, node["hinge12ngle"].AsFloat);
+			boxInstance.transform.FindChild("Hinge2").localEulerAngles = new Vector3(0, 0, node["hinge2Angle"].AsFloat);
 			boxInstance.transform.FindChild("Hinge1").gameObject.GetComponent<Hinge>().ForceRotation(node["hinge1Angle"].AsFloat);
 			boxInstance.transform.FindChild("Hinge2").gameObject.GetComponent<Hinge>().ForceRotation(node["hinge2Angle"].AsFloat);
 

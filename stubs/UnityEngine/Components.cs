@@ -88,7 +88,6 @@ namespace UnityEngine
 		public override int height { get { return h; } }
 
 		/// <summary>Rows from the bottom, as Unity keeps them.</summary>
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public Color GetPixel(int x, int y) { return pixels[y * w + x]; }
 		public void SetPixel(int x, int y, Color c) { pixels[y * w + x] = c; }
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, w, h, colors); }

@@ -9,8 +9,8 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None, Escape, Space, Return, Backspace }
-	public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+	public enum KeyCode { None, Escape }
+	public enum ScreenOrientation { LandscapeRight, AutoRotation }
 
 	public class YieldInstruction { }
 	public class Coroutine : YieldInstruction { }
@@ -322,14 +322,13 @@ namespace UnityEngine
 	{
 		public static Vector3 mousePosition;
 		static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
-		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 
 		public static bool GetMouseButton(int button) { return buttons.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
 		public static void SetMouseButton(int button, bool down)
 		{
@@ -346,8 +345,8 @@ namespace UnityEngine
 		{
 			if (down && keys.Add(key))
 				keysDown.Add(key);
-			if (!down && keys.Remove(key))
-				keysUp.Add(key);
+			if (!down)
+				keys.Remove(key);
 		}
 
 		internal static void EndFrame()
@@ -355,7 +354,6 @@ namespace UnityEngine
 			buttonsDown.Clear();
 			buttonsUp.Clear();
 			keysDown.Clear();
-			keysUp.Clear();
 		}
 
 		internal static void Reset()

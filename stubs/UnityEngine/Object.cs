@@ -161,8 +161,6 @@ namespace UnityEngine
 			Engine.objects.Add(this);
 		}
 
-		public GameObject() : this("New Game Object") { }
-
 		public bool activeSelf { get { return activeSelfField; } }
 		public bool activeInHierarchy { get { return activeSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
@@ -194,8 +192,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-
-		public Component GetComponent(Type type) { return components.FirstOrDefault(type.IsInstanceOfType); }
 
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 

@@ -99,8 +99,9 @@ public static class Player
 	/// <summary>Find's path; a part "name#k" is the k-th of that name among its siblings or the roots.</summary>
 	public static GameObject Find(string path)
 	{
-		if (!path.Contains('#') && GameObject.Find(path))
-			return GameObject.Find(path);
+		GameObject found = path.Contains('#') ? null : GameObject.Find(path);
+		if (found)
+			return found;
 		string[] parts = path.TrimStart('/').Split('/');
 		GameObject go = Named(Engine.Roots, parts[0]).FirstOrDefault();
 		if (go == null && !path.StartsWith("/"))

@@ -335,6 +335,11 @@ public class EditorTests
 		Play.Run("call FileName UILabel set_text tejado");
 		Call("OnFindText");
 		Assert.Equal("Tower", center.centeredObject.transform.FindChild("Filename").GetComponent<UILabel>().text);
+		Assert.Equal(-Row("Tower").transform.localPosition.x, center.transform.localPosition.x);
+		Play.Run("call FileName UILabel set_text house");
+		Call("OnFindText");
+		Assert.Equal(-Row("House").transform.localPosition.x, center.transform.localPosition.x);
+		Assert.NotEqual(Row("House").transform.localPosition.x, Row("Tower").transform.localPosition.x);
 	}
 
 	[Fact]

@@ -301,7 +301,7 @@ public static class Scenes
 		GameObject files = Obj("Scroll View", storage);
 		Add<UIScrollView>(files);
 		GameObject gridFiles = Obj("GridMLP", files);
-		Add<UIGrid>(gridFiles).cellWidth = 0;
+		Add<UIGrid>(gridFiles).cellWidth = 300;
 		Add<UICenterOnChild>(gridFiles);
 		FileRow(Obj("ItemFile", storage, 0, -400));
 		logic.itemFileInst = Engine.MakeAsset(FileRow(Obj("ItemFile")));

@@ -490,8 +490,9 @@ public class AngryQBoxLogic : MonoBehaviour
 	
 	private void MoveCameraToCannonFinished()
 	{
-		// If the player went back to selection during the tween, the cannon must not be re-armed.
-		if (gameState!=GameState.SelectLevel)
+		// If the player went back to selection, or the last box broke, during the tween, the
+		// cannon must not be re-armed.
+		if (gameState!=GameState.SelectLevel && gameState!=GameState.Win)
 		{
 			gameState = GameState.Launching;
 			tweenCamera.RemoveOnFinished(new EventDelegate(MoveCameraToCannonFinished));
@@ -576,15 +577,17 @@ public class AngryQBoxLogic : MonoBehaviour
 		qboxes.Remove(box);
 		Destroy(box);
 		loosingLive=false;
-		// The Win check stops a second award if another triangle breaks after the last box.
-		if (qboxes.Count==0 && gameState != GameState.Win)
+		// No award once the attempt is won, lost or left, if another box breaks after that.
+		if (qboxes.Count==0 && gameState != GameState.Win && gameState != GameState.Lose && gameState != GameState.SelectLevel)
 		{
 			gameState=GameState.Win;
 			PrepareWinLoosePanel(Localization.Get("LEVEL_CLEAR"));
-			// Stars equal the lives left, 1 to 3, stored at index currentLevel-1.
-			LevelData.stars[currentLevel-1]=lives;
-			itemLevels[currentLevel-1].GetComponent<ItemLevelLogic>().SetGoldenQBox(lives);
-			LevelData.currentLevel++;
+			// Stars keep the most lives left in a win, 1 to 3, stored at index currentLevel-1.
+			LevelData.stars[currentLevel-1]=Mathf.Max(LevelData.stars[currentLevel-1],lives);
+			itemLevels[currentLevel-1].GetComponent<ItemLevelLogic>().SetGoldenQBox(LevelData.stars[currentLevel-1]);
+			// Only a win of the highest unlocked level unlocks the next one.
+			if (currentLevel==LevelData.currentLevel)
+				LevelData.currentLevel++;
 			LevelData.Save();
 			music.GetComponent<AudioSource>().Stop();
 			NGUITools.PlaySound(audioWin,1f,1f);
@@ -592,13 +595,13 @@ public class AngryQBoxLogic : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// minY and minX start at 0. If every edge is above 0, the boxes move down by exactly 7; the
-	/// same applies on x.
+	/// minY and minX start above any edge, so the lowest edge and the leftmost box are found
+	/// whatever their sign.
 	/// </summary>
 	private void PlaceBoxesInGround(float distanceX)
 	{
-		float minY =0.0f;
-		float minX =0.0f;
+		float minY =float.MaxValue;
+		float minX =float.MaxValue;
 		float thisY=0.0f;
 		
 		foreach(GameObject box in qboxes)

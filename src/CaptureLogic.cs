@@ -225,6 +225,7 @@ public class CaptureLogic : MonoBehaviour
         tex.Apply();
 
         byte[] pngBytes = tex.EncodeToPNG();
+        Destroy(tex);
         if (File.Exists(Application.persistentDataPath + "/" + fileName + currentTexture + lowup + ".png"))
         {
             File.Delete(Application.persistentDataPath + "/" + fileName + currentTexture + lowup + ".png");

@@ -685,9 +685,8 @@ public class GameEditorLogic : MonoBehaviour
 		Vector3 bounds1 = go.transform.FindChild ("Hinge1").FindChild ("Triangle1").gameObject.GetComponent<MeshRenderer> ().bounds.center;
 		Vector3 bounds2 = go.transform.FindChild ("Hinge2").FindChild ("Triangle2").gameObject.GetComponent<MeshRenderer> ().bounds.center;
 	
-		// Particles appear halfway along the line between the two triangle centres, at most 0.5
-		// units from the first one.
-		GameObject.Find ("CubeLostParticles").transform.localPosition = bounds1 + Vector3.Normalize (bounds2 - bounds1) * 0.5f;
+		// Particles appear halfway between the two triangle centres.
+		GameObject.Find ("CubeLostParticles").transform.localPosition = bounds1 + (bounds2 - bounds1) * 0.5f;
 
 		particles.Play ();
 		particlesStartTime = Time.time;

@@ -350,7 +350,10 @@ public class GamePuzzleLogic : MonoBehaviour {
 	}
 
 	public void AddBoxPressed(){
-		state = State.DeployingBox;
+		// Only a piece in hand can be deployed; Update moves deployedBox.
+		if (deployedBox != null){
+			state = State.DeployingBox;
+		}
 	}
 
 	public void RemoveBox(GameObject goToDelete = null){
@@ -366,8 +369,8 @@ public class GamePuzzleLogic : MonoBehaviour {
 	void ShowParticles(GameObject go){
 		Vector3 origin = go.transform.FindChild("Hinge1").FindChild("Triangle1").gameObject.GetComponent<MeshRenderer>().bounds.center;
 		Vector3 extreme =  go.transform.FindChild("Hinge2").FindChild("Triangle2").gameObject.GetComponent<MeshRenderer>().bounds.center;
-		// Places the particles half a unit from the first triangle's centre towards the second.
-		Vector3 center = origin + Vector3.Normalize(extreme - origin) * 0.5f;
+		// Places the particles halfway between the two triangles' centres.
+		Vector3 center = origin + (extreme - origin) * 0.5f;
 		GameObject.Find("CubeLostParticles").transform.localPosition = center;
 		particles.Play();
 		particlesStartTime = Time.time;

@@ -37,8 +37,8 @@ public class GizmoMoveController : MonoBehaviour {
 			{	
 				parentObject = this.transform.parent.parent.parent.gameObject;
 			}	
-			mainBox = (MainBox)parentObject.GetComponent("MainBox");
 		}	
+		mainBox = (MainBox)parentObject.GetComponent("MainBox");
 
 		gameLogic = GameObject.Find("GameLogic").GetComponent("GameEditorLogic") as GameEditorLogic;
 

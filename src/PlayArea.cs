@@ -37,6 +37,7 @@ public class PlayArea : MonoBehaviour {
 	
 	void OnMouseUp()
 	{
+		movingPlayArea = false;
 	}
 	
 	void OnMouseDrag()

@@ -273,11 +273,12 @@ public class PuzzleQBoxLogic : MonoBehaviour {
         {
             gameState = GameState.Win;
             PrepareWinLoosePanel(Localization.Get("LEVEL_CLEAR"));
-            // The stars saved are the lives left, 0 to 3.
-            PuzzleData.stars[currentLevel - 1] =lives;
-            itemLevels[currentLevel - 1].GetComponent<ItemLevelLogic>().SetGoldenQBox(lives);
-            // Moves the unlock counter up by one even when an older level is replayed.
-            PuzzleData.currentLevel++;
+            // The stars saved are the most lives left in a win, 0 to 3.
+            PuzzleData.stars[currentLevel - 1] = Mathf.Max(PuzzleData.stars[currentLevel - 1], lives);
+            itemLevels[currentLevel - 1].GetComponent<ItemLevelLogic>().SetGoldenQBox(PuzzleData.stars[currentLevel - 1]);
+            // Only a win of the highest unlocked level unlocks the next one.
+            if (currentLevel == PuzzleData.currentLevel)
+                PuzzleData.currentLevel++;
             PuzzleData.Save();
             music.GetComponent<AudioSource>().Stop();
             NGUITools.PlaySound(audioWin);

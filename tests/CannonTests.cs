@@ -13,6 +13,15 @@ public class CannonTests
 	static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
 	static float CameraX() { return Player.Find("Main Camera").transform.position.x; }
 	static bool Gold(string path) { return Player.Find(path + "/Gold").activeSelf; }
+	static SimpleJSON.JSONNode Saved() { return SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Play.Data, "LevelData.dat"))); }
+
+	/// <summary>Breaks level 1's two boxes, the first made, as a hard hit does.</summary>
+	static void BreakTargets()
+	{
+		foreach (GameObject box in Boxes().Take(2).ToList())
+			Play.Get<AngryQBoxLogic>("GameLogic").DestroyBox(box);
+		Play.Run("frames 1");
+	}
 
 	static void StartLevel1()
 	{
@@ -79,13 +88,38 @@ public class CannonTests
 		Assert.Single(Boxes());
 		Assert.True(Player.Find("ParticleQbox(Clone)"));
 		Assert.Equal("Level clear!", Play.Get<UILabel>("WinPanel/Label").text);
-		SimpleJSON.JSONNode saved = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Play.Data, "LevelData.dat")));
-		Assert.Equal(3, saved["level1"].AsInt);
-		Assert.Equal(2, saved["currentLevel"].AsInt);
+		Assert.Equal(3, Saved()["level1"].AsInt);
+		Assert.Equal(2, Saved()["currentLevel"].AsInt);
 		Assert.True(Play.Get<UISprite>("ItemLevel(Clone)#0/GoldZone/GoldBox3/Gold").enabled);
 		Play.Run("frames 100");
 		PressPlay(1);
 		Assert.True(Player.Find("Panel").activeSelf);
+		// Won again with a life less, level 1 keeps its three stars and unlocks no more.
+		Center(0);
+		PressPlay(170);
+		Aim(170);
+		Fire(100);
+		PressPlay(40);
+		Aim(5);
+		Fire(40);
+		Assert.True(Player.Find("WinPanel").activeSelf && !Gold("Live3"));
+		Assert.Equal(3, Saved()["level1"].AsInt);
+		Assert.Equal(2, Saved()["currentLevel"].AsInt);
+		Assert.True(Play.Get<UISprite>("ItemLevel(Clone)#0/GoldZone/GoldBox3/Gold").enabled);
+	}
+
+	[Fact]
+	public void A4_TheLastBoxBreakingAsTheCameraReturnsKeepsTheWin()
+	{
+		StartLevel1();
+		Aim(170);
+		Fire(100);
+		PressPlay(1);
+		BreakTargets();
+		Play.Run("frames 40");
+		Fire(1);
+		Assert.Single(Boxes());
+		Assert.True(Player.Find("WinPanel").activeSelf);
 	}
 
 	[Fact]
@@ -101,6 +135,10 @@ public class CannonTests
 		}
 		Assert.Equal("You lost!", Play.Get<UILabel>("WinPanel/Label").text);
 		Assert.False(Gold("Live1"));
+		// Boxes that break after the loss win nothing.
+		BreakTargets();
+		Assert.Equal("You lost!", Play.Get<UILabel>("WinPanel/Label").text);
+		Assert.Equal(1, LevelData.currentLevel);
 	}
 
 	[Fact]
@@ -110,6 +148,9 @@ public class CannonTests
 		Play.Run("call GameLogic AngryQBoxLogic GoBack", "frames 1");
 		Assert.True(Player.Find("Panel").activeSelf);
 		Assert.False(Gold("Live1"));
+		BreakTargets();
+		Assert.False(Player.Find("WinPanel").activeSelf);
+		Assert.Equal(1, LevelData.currentLevel);
 		Play.Run("call GameLogic AngryQBoxLogic GoBack", "frames 1");
 		Assert.Equal("MenuGames", Application.loadedLevelName);
 	}

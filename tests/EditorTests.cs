@@ -218,10 +218,25 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void E2_AGizmoGivenItsBoxStillTaps()
+	{
+		Play.Start("Editor");
+		GameObject prefab = Play.Get<GameEditorLogic>("GameLogic").qboxInst;
+		foreach (GizmoMoveController gizmo in prefab.GetComponentsInChildren<GizmoMoveController>())
+			gizmo.parentObject = prefab;
+		Place(0, 666, 461);
+		Tap(0);
+		Assert.False(GizmosShown(0));
+	}
+
+	[Fact]
 	public void E12_DraggingThePlayAreaPansTheCamera()
 	{
 		Play.Start("Editor");
 		Play.Run("mouse 512 384", "send PlayArea OnMouseDown", "mouse 588.8 307.2", "send PlayArea OnMouseDrag");
+		Near(new Vector3(-1f, 1f, -10f), Player.Find("Main Camera").transform.position);
+		// Once released, the area does not pan while a box is being placed.
+		Play.Run("send PlayArea OnMouseUp", "send \"UI Root/UIMain/AddBoxButton0\" OnPress true", "frames 2", "send PlayArea OnMouseDown", "mouse 400 300", "send PlayArea OnMouseDrag");
 		Near(new Vector3(-1f, 1f, -10f), Player.Find("Main Camera").transform.position);
 	}
 

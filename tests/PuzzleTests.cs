@@ -49,6 +49,8 @@ public class PuzzleTests
 	public void P3_APieceFollowsSnapsReturnsAndRedrags()
 	{
 		StartLevel(0);
+		// With no piece in hand the add button changes nothing.
+		Play.Run("call GamePuzzleLogic GamePuzzleLogic AddBoxPressed", "frames 1");
 		Drop(3, 3);
 		Assert.Equal(2, Pieces());
 		Assert.Empty(Boxes());
@@ -68,14 +70,21 @@ public class PuzzleTests
 	public void P4_AllFilledWinsSavesStarsAndUnlocks()
 	{
 		StartLevel(0);
+		PuzzleData.currentLevel = 1;
 		Drop(-1.4f, -0.4f);
 		Drop(-0.4f, -0.4f);
 		Assert.Equal("0", Count());
 		Assert.Equal("¡Nivel superado!", Play.Get<UILabel>("WinPanel/Label").text);
 		SimpleJSON.JSONNode saved = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Play.Data, "PuzzleData.dat")));
 		Assert.Equal(3, saved["level1"].AsInt);
-		Assert.Equal(11, saved["currentLevel"].AsInt);
+		Assert.Equal(2, saved["currentLevel"].AsInt);
 		Assert.True(Play.Get<UISprite>("ItemLevel(Clone)#0/GoldZone/GoldBox3/Gold").enabled);
+		// Winning level 1 again unlocks no more.
+		Play.Run("call PuzzleQBoxLogic PuzzleQBoxLogic PlayPressed", "call GridLevel UICenterOnChild CenterOn ItemLevel(Clone)#0", "call PuzzleQBoxLogic PuzzleQBoxLogic PlayPressed", "frames 1");
+		Drop(-1.4f, -0.4f);
+		Drop(-0.4f, -0.4f);
+		Assert.True(Player.Find("WinPanel").activeSelf);
+		Assert.Equal(2, PuzzleData.currentLevel);
 	}
 
 	[Fact]

@@ -441,7 +441,7 @@ public class AngryQBoxLogic : MonoBehaviour
 	{
 		tweenCamera = Camera.main.GetComponent<TweenPosition>();
 		tweenCamera.from = new Vector3(0.0f,cameraY,cameraZ);
-		tweenCamera.to = new Vector3((float)ModelDistance(),cameraY,cameraZ);
+		tweenCamera.to = new Vector3(ModelDistance(),cameraY,cameraZ);
 		tweenCamera.ResetToBeginning();
 		tweenCamera.duration=2.0f;
 		tweenCamera.style = UITweener.Style.Once;
@@ -454,7 +454,7 @@ public class AngryQBoxLogic : MonoBehaviour
 	private void MoveCameraToModel()
 	{
 		tweenCamera.from = Camera.main.transform.position;
-		tweenCamera.to = new Vector3((float)ModelDistance(),cameraY,cameraZ);
+		tweenCamera.to = new Vector3(ModelDistance(),cameraY,cameraZ);
 		tweenCamera.ResetToBeginning();
 		tweenCamera.duration=1.6f;
 		tweenCamera.style = UITweener.Style.Once;

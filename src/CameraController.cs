@@ -36,7 +36,7 @@ public class CameraController : MonoBehaviour {
 		
 		float scaleVideo =1;
 		// Width follows the feed's aspect ratio: 1280x720 gives 1.78 times 0.8.
-		float aspectRatio = (float)mCamera.width/(float)mCamera.height;
+		float aspectRatio = (float)mCamera.width/mCamera.height;
 		int scaleX = 1;
 		int scaleY = 1;
 		

@@ -940,8 +940,8 @@ public class GameEditorLogic : MonoBehaviour
 			// The four "emptyNlow" materials take their textures from the PNGs at slot N, with the
 			// up half stored in capturedMaterialsUp[N-1]; that array needs at least four entries.
 			if (i_material.name == "empty1low") {
-				tex2low = (Texture2D)Load (1, "low");
-				tex1up = (Texture2D)Load (1, "up");
+				tex2low = Load (1, "low");
+				tex1up = Load (1, "up");
 			
 				i_material.mainTexture = tex2low;
 				capturedMaterialsUp [0].mainTexture = tex1up;
@@ -949,8 +949,8 @@ public class GameEditorLogic : MonoBehaviour
 			}
 		
 			if (i_material.name == "empty2low") {
-				tex2low = (Texture2D)Load (2, "low");
-				tex1up = (Texture2D)Load (2, "up");
+				tex2low = Load (2, "low");
+				tex1up = Load (2, "up");
 			
 				i_material.mainTexture = tex2low;
 				capturedMaterialsUp [1].mainTexture = tex1up;
@@ -958,8 +958,8 @@ public class GameEditorLogic : MonoBehaviour
 			}
 		
 			if (i_material.name == "empty3low") {
-				tex2low = (Texture2D)Load (3, "low");
-				tex1up = (Texture2D)Load (3, "up");
+				tex2low = Load (3, "low");
+				tex1up = Load (3, "up");
 			
 				i_material.mainTexture = tex2low;
 				capturedMaterialsUp [2].mainTexture = tex1up;
@@ -967,8 +967,8 @@ public class GameEditorLogic : MonoBehaviour
 			}
 		
 			if (i_material.name == "empty4low") {
-				tex2low = (Texture2D)Load (4, "low");
-				tex1up = (Texture2D)Load (4, "up");
+				tex2low = Load (4, "low");
+				tex1up = Load (4, "up");
 			
 				i_material.mainTexture = tex2low;
 				capturedMaterialsUp [3].mainTexture = tex1up;
@@ -1115,7 +1115,7 @@ public class GameEditorLogic : MonoBehaviour
 		
 		UILabel[] modelLabels = uiGridModelFileList.transform.GetComponentsInChildren<UILabel> ();
 		
-		String searchText = ((GameObject.Find ("FileName")).GetComponent ("UILabel") as UILabel).text;
+		String searchText = GameObject.Find ("FileName").GetComponent<UILabel> ().text;
 		if (string.IsNullOrEmpty (searchText))
 			return;
 		// Only the first letter of the search text is matched; each matching entry is centred in
@@ -1290,7 +1290,7 @@ public class GameEditorLogic : MonoBehaviour
 	
 	public void FileNameChanged ()
 	{
-		UILabel modelName = (GameObject.Find ("FileName")).GetComponent ("UILabel") as UILabel;
+		UILabel modelName = GameObject.Find ("FileName").GetComponent<UILabel> ();
 	}
 	
 	public void SaveModel ()
@@ -1361,7 +1361,7 @@ public class GameEditorLogic : MonoBehaviour
 			qbox.transform.FindChild ("Hinge1").localEulerAngles = new Vector3 (0, 0, i_node ["hinge1Angle"].AsFloat);
 			qbox.transform.FindChild ("Hinge2").localEulerAngles = new Vector3 (0, 0, i_node ["hinge2Angle"].AsFloat);
 		
-			qbox.GetComponent<MainBox> ().ChangeTexture (GetMaterialUpByName ((string)i_node ["material"]), GetMaterialLowByName ((string)i_node ["material"]));
+			qbox.GetComponent<MainBox> ().ChangeTexture (GetMaterialUpByName (i_node ["material"]), GetMaterialLowByName (i_node ["material"]));
 		
 			// ForceRotation runs after the euler angles are set, so the hinge component ends on
 			// the saved angle.
@@ -1520,7 +1520,7 @@ public class GameEditorLogic : MonoBehaviour
 		
 		
 		//saving
-		string filename = (GameObject.Find ("FileName")).GetComponent ("UILabel").GetComponent<UILabel> ().text;
+		string filename = GameObject.Find ("FileName").GetComponent<UILabel> ().text;
 		string path = Path.Combine (Application.persistentDataPath, filename + ".txt");
 		
 		Debug.Log (path);
@@ -1545,12 +1545,12 @@ public class GameEditorLogic : MonoBehaviour
 		// After saving, the scene and the name field are cleared.
 		RemoveBoxes ();
 		
-		(GameObject.Find ("FileName")).GetComponent ("UILabel").GetComponent<UILabel> ().text = string.Empty;
+		GameObject.Find ("FileName").GetComponent<UILabel> ().text = string.Empty;
 	}
 	
 	public void DeleteFile (GameObject itemFile)
 	{
-		filenameToDelete = (itemFile.transform.FindChild ("Filename").gameObject.GetComponent ("UILabel") as UILabel).text;
+		filenameToDelete = itemFile.transform.FindChild ("Filename").gameObject.GetComponent<UILabel> ().text;
 		ShowModal (Localization.Get ("WISH_DELETE") + " " + filenameToDelete, new DialogDelegate (DeleteFileConfirm), new DialogDelegate (DestroyModal));
 	}
 	

@@ -38,9 +38,9 @@ public class GizmoMoveController : MonoBehaviour {
 				parentObject = this.transform.parent.parent.parent.gameObject;
 			}	
 		}	
-		mainBox = (MainBox)parentObject.GetComponent("MainBox");
+		mainBox = parentObject.GetComponent<MainBox>();
 
-		gameLogic = GameObject.Find("GameLogic").GetComponent("GameEditorLogic") as GameEditorLogic;
+		gameLogic = GameObject.Find("GameLogic").GetComponent<GameEditorLogic>();
 
 		hinge1 = parentObject.transform.FindChild("Hinge1").gameObject;
 		hinge2 = parentObject.transform.FindChild("Hinge2").gameObject;

@@ -105,12 +105,10 @@ public class CaptureLogic : MonoBehaviour
         NGUITools.PlaySound(clickSound, 1f, 1f);
 
         int height = (GameObject.Find("Player").renderer.material.mainTexture as WebCamTexture).height;
-        int finalSize;
 
         // The crop is a square whose side is the feed height times the scale, e.g. 480 * 0.5 = 240
         // pixels.
-        int capturaancho = (int)(height * captureAreaScale);
-        finalSize = capturaancho;
+        int finalSize = (int)(height * captureAreaScale);
 
         int posX, posY;
         // Bottom-left pixel of the crop in feed coordinates; with the size above it must stay

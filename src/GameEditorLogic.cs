@@ -1480,14 +1480,8 @@ public class GameEditorLogic : MonoBehaviour
 		if (qboxes.Count > 0) {
 			JSONArray jsonArray = new JSONArray ();
 			
-			MainBoxData[] outputArray;
-			int i = 0;
-			outputArray = new MainBoxData[qboxes.Count];
-			
 			foreach (GameObject go in qboxes) {
-				outputArray [i] = go.GetComponent<MainBox> ().GetSerializableData ();
-				jsonArray.Add (outputArray [i].getJSON ());
-				i++;
+				jsonArray.Add (go.GetComponent<MainBox> ().GetSerializableData ().getJSON ());
 			}
 			
 			Utils.cachedJSONScene = jsonArray.ToString ();
@@ -1504,18 +1498,8 @@ public class GameEditorLogic : MonoBehaviour
 		
 		JSONArray jsonArray = new JSONArray ();
 		
-		MainBoxData[] outputArray;
-		int i = 0;
-		outputArray = new MainBoxData[qboxes.Count];
-		
-		
-		
 		foreach (GameObject go in qboxes) {
-			outputArray [i] = go.GetComponent<MainBox> ().GetSerializableData ();
-			
-			jsonArray.Add (outputArray [i].getJSON ());
-			
-			i++;
+			jsonArray.Add (go.GetComponent<MainBox> ().GetSerializableData ().getJSON ());
 		}
 		
 		

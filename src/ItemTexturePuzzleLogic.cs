@@ -62,8 +62,7 @@ public class ItemTexturePuzzleLogic : MonoBehaviour {
 		if (isPresed){
 			timeClicked = Time.time;
 			canCreateBox = true;
-			float y = Input.mousePosition.y;
-			clickFrom = y;
+			clickFrom = Input.mousePosition.y;
 			clicked = true;
 			Debug.Log("DESDE " + Input.mousePosition.y.ToString());
 		} else { 

@@ -61,13 +61,13 @@ public class CaptureLogic : MonoBehaviour
             // defaultTexture is unassigned.
             if (t != null)
             {
-                UITexture text = GameObject.Find("Textura" + i).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
-                text.mainTexture = t;
+                UITexture texLow = GameObject.Find("Textura" + i).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
+                texLow.mainTexture = t;
             }
             if (t2 != null)
             {
-                UITexture text = GameObject.Find("Textura" + i).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
-                text.mainTexture = t2;
+                UITexture texUp = GameObject.Find("Textura" + i).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
+                texUp.mainTexture = t2;
             }
         }
     }
@@ -157,10 +157,10 @@ public class CaptureLogic : MonoBehaviour
             texRecortadaMIRROR.SetPixels(0, 0, finalSize, finalSize, miniatura);
             texRecortadaMIRROR.Apply();
 
-            UITexture text = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
-            UITexture text2 = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
-            text.mainTexture = texRecortada;
-            text2.mainTexture = texRecortadaMIRROR;
+            UITexture texLow = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
+            UITexture texUp = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
+            texLow.mainTexture = texRecortada;
+            texUp.mainTexture = texRecortadaMIRROR;
 
             Save(rec, "low", finalSize);
             Save(miniatura, "up", finalSize);
@@ -176,10 +176,10 @@ public class CaptureLogic : MonoBehaviour
             texRecortadaMIRROR.SetPixels(0, 0, finalSize, finalSize, miniatura);
             texRecortadaMIRROR.Apply();
 
-            UITexture text = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
-            UITexture text2 = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
-            text.mainTexture = texRecortada;
-            text2.mainTexture = texRecortadaMIRROR;
+            UITexture texLow = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
+            UITexture texUp = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
+            texLow.mainTexture = texRecortada;
+            texUp.mainTexture = texRecortadaMIRROR;
 
             Save(rec, "low", finalSize);
             Save(miniatura, "up", finalSize);
@@ -195,10 +195,10 @@ public class CaptureLogic : MonoBehaviour
             texRecortadaMIRROR.SetPixels(0, 0, finalSize, finalSize, miniatura);
             texRecortadaMIRROR.Apply();
 
-            UITexture text = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
-            UITexture text2 = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
-            text.mainTexture = texRecortada;
-            text2.mainTexture = texRecortadaMIRROR;
+            UITexture texLow = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Low").gameObject.GetComponent<UITexture>();
+            UITexture texUp = GameObject.Find("Textura" + currentTexture).transform.FindChild("Tex_Up").gameObject.GetComponent<UITexture>();
+            texLow.mainTexture = texRecortada;
+            texUp.mainTexture = texRecortadaMIRROR;
 
             Save(rec, "low", finalSize);
             Save(miniatura, "up", finalSize);
@@ -240,9 +240,9 @@ public class CaptureLogic : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/" + fileName + i + lowup + ".png"))
         {
             byte[] pngBytes = File.ReadAllBytes(Application.persistentDataPath + "/" + fileName + i + lowup + ".png");
-            Texture2D _text = new Texture2D(width, width);
-            _text.LoadImage(pngBytes);
-            return _text;
+            Texture2D tex = new Texture2D(width, width);
+            tex.LoadImage(pngBytes);
+            return tex;
         }
         else
         {
@@ -260,8 +260,8 @@ public class CaptureLogic : MonoBehaviour
     /// <param name="fileName">File name with extension (.dat).</param>
     public void SaveBin(Color[] colorMatrix, int width, string fileName = "textura.dat")
     {
-        FileStream File = System.IO.File.Create(Application.persistentDataPath + "/" + fileName);
-        BinaryWriter Bw = new BinaryWriter(File);
+        FileStream stream = File.Create(Application.persistentDataPath + "/" + fileName);
+        BinaryWriter Bw = new BinaryWriter(stream);
         TextureData Data = new TextureData();
         Data.color = colorMatrix;
         Data.width = width;
@@ -292,8 +292,8 @@ public class CaptureLogic : MonoBehaviour
 
         if (File.Exists(Application.persistentDataPath + "/" + fileName))
         {
-            FileStream File = System.IO.File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open);
-            BinaryReader Br = new BinaryReader(File);
+            FileStream stream = File.Open(Application.persistentDataPath + "/" + fileName, FileMode.Open);
+            BinaryReader Br = new BinaryReader(stream);
             TextureData Data = new TextureData();
             Data.width = Br.ReadInt32();
             int length = Br.ReadInt32();

@@ -1183,12 +1183,12 @@ public class GameEditorLogic : MonoBehaviour
 	
 	
 		List<Transform> vTransform = uiGridModelFileList.GetChildList ();
-		foreach (Transform transform in vTransform) {
+		foreach (Transform child in vTransform) {
 			// Removes every entry whose label equals the deleted name, including a bundled model
 			// with the same label.
-			if (transform.FindChild ("Filename").gameObject.GetComponent<UILabel> ().text == filenameToDelete) {
-				uiGridModelFileList.RemoveChild (transform);
-				Destroy (transform.gameObject);
+			if (child.FindChild ("Filename").gameObject.GetComponent<UILabel> ().text == filenameToDelete) {
+				uiGridModelFileList.RemoveChild (child);
+				Destroy (child.gameObject);
 			}
 		}
 	
@@ -1408,10 +1408,10 @@ public class GameEditorLogic : MonoBehaviour
 		// Shifts every box by a whole number so the model's left edge lands near x = -2 minus half
 		// the width. Example: extents.x 6 and minimumX -1 give -3 + 1 - 2 = -4, so each box moves
 		// four units left before snapping to fifths.
-		int xx = Mathf.RoundToInt (-Mathf.RoundToInt (boundsQbox.extents.x / 2) - minimumX - 2f);
+		int offsetX = Mathf.RoundToInt (-Mathf.RoundToInt (boundsQbox.extents.x / 2) - minimumX - 2f);
 	
 		foreach (GameObject qbox in qboxes) {
-			qbox.transform.localPosition = Utils.NormalizePositionFifths (new Vector3 (qbox.transform.localPosition.x + xx, qbox.transform.localPosition.y, qbox.transform.localPosition.z));
+			qbox.transform.localPosition = Utils.NormalizePositionFifths (new Vector3 (qbox.transform.localPosition.x + offsetX, qbox.transform.localPosition.y, qbox.transform.localPosition.z));
 		}
 	}
 	

@@ -268,7 +268,7 @@ public class MainBox : MonoBehaviour {
 		{
 			cubeLow.localScale = newScale;
 			cubeHigh.localScale = newScale;
-			cubeLow.transform.localPosition = newPos;
+			cubeLow.localPosition = newPos;
 			cubeHigh.localPosition = newPos;
 
 			this.transform.FindChild("Hinge1").FindChild("Triangle1").FindChild("TriangleBack").localPosition = new Vector3(0, 0, triangleBack );

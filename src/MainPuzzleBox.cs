@@ -115,44 +115,44 @@ public class MainPuzzleBox : MonoBehaviour {
     public void SetZByScale()
     {
         float z = 0;
-        Vector3 scale = new Vector3(0.5f, 1f, 0.5f);
-        Vector3 localPosition = new Vector3(0, 0, 1.01f);
+        Vector3 newScale = new Vector3(0.5f, 1f, 0.5f);
+        Vector3 newPos = new Vector3(0, 0, 1.01f);
 
-        if (this.scale == 1)
+        if (scale == 1)
         {
             z = -0.1f;
-            scale = new Vector3(0.5f, 1.09f, 0.5f);
-            localPosition = new Vector3(-0.01f, -0.01f, 1.1f);
+            newScale = new Vector3(0.5f, 1.09f, 0.5f);
+            newPos = new Vector3(-0.01f, -0.01f, 1.1f);
         }
 
-        if (this.scale == 2)
+        if (scale == 2)
         {
 
             z = -0.2f;
-            scale = new Vector3(0.5f, 1.18f, 0.5f);
-            localPosition = new Vector3(0f, 0f, 1.19f);
+            newScale = new Vector3(0.5f, 1.18f, 0.5f);
+            newPos = new Vector3(0f, 0f, 1.19f);
         }
 
-        if (this.scale == 3)
+        if (scale == 3)
         {
             z = -0.3f;
-            scale = new Vector3(0.5f, 1.27f, 0.5f);
-            localPosition = new Vector3(-0.01f, -0.01f, 1.28f);
+            newScale = new Vector3(0.5f, 1.27f, 0.5f);
+            newPos = new Vector3(-0.01f, -0.01f, 1.28f);
         }
 
         // Only Z is replaced; the X and Y position set by drags or level data is kept.
         transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, z);
-        Transform square1 = transform.FindChild("Hinge1").FindChild("Triangle1").FindChild("Cube_Low");
-        Transform square2 = transform.FindChild("Hinge2").FindChild("Triangle2").FindChild("Cube_High");
+        Transform cubeLow = transform.FindChild("Hinge1").FindChild("Triangle1").FindChild("Cube_Low");
+        Transform cubeHigh = transform.FindChild("Hinge2").FindChild("Triangle2").FindChild("Cube_High");
         
-        // Only square1 is checked; square2 is assumed present whenever square1 is.
-        if(square1)        
+        // Only cubeLow is checked; cubeHigh is assumed present whenever cubeLow is.
+        if(cubeLow)        
         {
-            square1.localScale = scale;
-            square2.localScale = scale;
+            cubeLow.localScale = newScale;
+            cubeHigh.localScale = newScale;
 
-            square1.transform.localPosition = localPosition;
-            square2.localPosition = localPosition;
+            cubeLow.localPosition = newPos;
+            cubeHigh.localPosition = newPos;
         }
             
 

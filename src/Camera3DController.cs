@@ -42,7 +42,7 @@ using UnityEngine;
   
     if(Input.GetMouseButtonUp(0)) {
       drag = 0;
-      transform.position = new Vector3(0, 0, 0);
+      transform.position = Vector3.zero;
     }
    }
   

@@ -750,7 +750,7 @@ public class GameEditorLogic : MonoBehaviour
 		
 		if (musicEnabled == true) {
 			GameObject.Find ("Music").GetComponent<AudioSource> ().Play ();
-			GameObject.Find ("MusicButton").GetComponent<UIButtonColor> ().defaultColor = new Color (1f, 1f, 1f, 1f);
+			GameObject.Find ("MusicButton").GetComponent<UIButtonColor> ().defaultColor = Color.white;
 		} else {
 			GameObject.Find ("Music").GetComponent<AudioSource> ().Pause ();
 			GameObject.Find ("MusicButton").GetComponent<UIButtonColor> ().defaultColor = new Color (0.3f, 0.3f, 0.3f, 1f);
@@ -765,7 +765,7 @@ public class GameEditorLogic : MonoBehaviour
 		fxEnabled = !fxEnabled;
 		
 		if (fxEnabled == true) {
-			GameObject.Find ("FXButton").GetComponent<UIButtonColor> ().defaultColor = new Color (1f, 1f, 1f, 1f);
+			GameObject.Find ("FXButton").GetComponent<UIButtonColor> ().defaultColor = Color.white;
 			fxVolume = 1.0f;
 		} else {
 			GameObject.Find ("FXButton").GetComponent<UIButtonColor> ().defaultColor = new Color (0.3f, 0.3f, 0.3f, 1f);

@@ -493,7 +493,7 @@ public class GamePuzzleLogic : MonoBehaviour {
 
     public void ResetPlayAreaSize()
     {
-        GameObject.Find("PlayArea").transform.localScale = new Vector3(1f, 1f, 1f);
+        GameObject.Find("PlayArea").transform.localScale = Vector3.one;
         GameObject.Find("PlayArea").GetComponent<MeshRenderer>().material.mainTextureScale = new Vector2(1f, 1f);
     }
 }

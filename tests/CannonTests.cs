@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The cannon game's jobs A1–A6 and the games menu M1.</summary>
+/// <summary>The cannon game and the games menu.</summary>
 public class CannonTests
 {
 	static void Center(int item) { Play.Run("call Grid UICenterOnChild CenterOn ItemLevel(Clone)#" + item, "frames 1"); }
@@ -31,7 +31,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A1_TheListPreviewsAndALockedLevelSnapsBack()
+	public void TheListPreviewsAndALockedLevelSnapsBack()
 	{
 		Play.Start("AngryQBox");
 		Assert.Equal("Level 13", Play.Get<UILabel>("ItemLevel(Clone)#12/LevelNumber").text);
@@ -47,7 +47,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A2_PlayPutsTheModelOnTheGroundPansAndArms()
+	public void PlayPutsTheModelOnTheGroundPansAndArms()
 	{
 		Play.Start("AngryQBox");
 		Center(0);
@@ -64,7 +64,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A3_AShotLeavesTheMuzzleAlongTheCannonAndTheCameraFollowsThenDrags()
+	public void AShotLeavesTheMuzzleAlongTheCannonAndTheCameraFollowsThenDrags()
 	{
 		StartLevel1();
 		Aim(60);
@@ -81,7 +81,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A4_FastHitsBreakEveryBoxAndWinSavesStarsAndUnlocks()
+	public void FastHitsBreakEveryBoxAndWinSavesStarsAndUnlocks()
 	{
 		StartLevel1();
 		Fire(40);
@@ -109,7 +109,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A4_TheLastBoxBreakingAsTheCameraReturnsKeepsTheWin()
+	public void TheLastBoxBreakingAsTheCameraReturnsKeepsTheWin()
 	{
 		StartLevel1();
 		Aim(170);
@@ -123,7 +123,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A5_AShotThatBreaksNothingCostsALifeAndThreeLose()
+	public void AShotThatBreaksNothingCostsALifeAndThreeLose()
 	{
 		StartLevel1();
 		Aim(170);
@@ -142,7 +142,7 @@ public class CannonTests
 	}
 
 	[Fact]
-	public void A6_GoBackGoesFromPlayToTheListAndFromTheListToTheMenu()
+	public void GoBackGoesFromPlayToTheListAndFromTheListToTheMenu()
 	{
 		StartLevel1();
 		Play.Run("call GameLogic AngryQBoxLogic GoBack", "frames 1");
@@ -160,7 +160,7 @@ public class CannonTests
 	[InlineData("call MenuGamesLogic MenuGamesLogic GotoPuzzleQBox", "PuzzleQBoxScene")]
 	[InlineData("call MenuGamesLogic MenuGamesLogic GotoMenu", "Menu")]
 	[InlineData("key Escape down", "Menu")]
-	public void M1_TheGamesMenuLeadsToEachGameAndBack(string command, string scene)
+	public void TheGamesMenuLeadsToEachGameAndBack(string command, string scene)
 	{
 		Play.Start("MenuGames");
 		Play.Run(command, "frames 1", "key Escape up");

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The capture screen's jobs C1–C7, on a 256 x 192 picture whose red and green give each pixel's place.</summary>
+/// <summary>The capture screen, on a 256 x 192 picture whose red and green give each pixel's place.</summary>
 public class CaptureTests
 {
 	static void StartWithPicture()
@@ -33,7 +33,7 @@ public class CaptureTests
 	static string Sprite(int slot) { return Play.Get<UISprite>("Textura" + slot + "/LowerUpper/Box").spriteName; }
 
 	[Fact]
-	public void C1_FeedOnPlayerWithItsAspectAndCamerasCycle()
+	public void FeedOnPlayerWithItsAspectAndCamerasCycle()
 	{
 		StartWithPicture();
 		Renderer player = Player.Find("Player").renderer;
@@ -49,7 +49,7 @@ public class CaptureTests
 	}
 
 	[Fact]
-	public void C2_SlotsAndSymmetryModesCycle()
+	public void SlotsAndSymmetryModesCycle()
 	{
 		StartWithPicture();
 		Play.Run("call CaptureLogic CaptureLogic SetTexture Textura3");
@@ -63,7 +63,7 @@ public class CaptureTests
 	}
 
 	[Fact]
-	public void C3_TheSquareDragsAndZooms()
+	public void TheSquareDragsAndZooms()
 	{
 		StartWithPicture();
 		Play.Run("mouse 512 384", "send CaptureQuad OnMouseDown", "mouse 588.8 307.2", "send CaptureQuad OnMouseDrag");
@@ -75,7 +75,7 @@ public class CaptureTests
 	}
 
 	[Fact]
-	public void C4_CaptureCutsTheSquareIntoTrianglesPerMode()
+	public void CaptureCutsTheSquareIntoTrianglesPerMode()
 	{
 		StartWithPicture();
 		Play.Run("call CaptureLogic CaptureLogic SetSimetric Textura2", "call CaptureLogic CaptureLogic SetSimetric Textura3", "call CaptureLogic CaptureLogic SetSimetric Textura3");
@@ -95,7 +95,7 @@ public class CaptureTests
 	}
 
 	[Fact]
-	public void C5_SavedPicturesShowInTheSlotsOnEntry()
+	public void SavedPicturesShowInTheSlotsOnEntry()
 	{
 		StartWithPicture();
 		Play.Run("call CaptureLogic CaptureLogic CapturePressed", "load Capture", "frames 2");
@@ -104,7 +104,7 @@ public class CaptureTests
 	}
 
 	[Fact]
-	public void C6_BinaryTexturesRoundTripAndAMissingFileIsNull()
+	public void BinaryTexturesRoundTripAndAMissingFileIsNull()
 	{
 		StartWithPicture();
 		CaptureLogic logic = Play.Get<CaptureLogic>("CaptureLogic");
@@ -116,7 +116,7 @@ public class CaptureTests
 	}
 
 	[Fact]
-	public void C7_GoBackStopsTheCameraAndLoadsTheMenu()
+	public void GoBackStopsTheCameraAndLoadsTheMenu()
 	{
 		StartWithPicture();
 		WebCamTexture feed = (WebCamTexture)Player.Find("Player").renderer.material.mainTexture;

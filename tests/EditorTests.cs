@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The editor's jobs E1–E21, driven through the player's commands. 76.8 screen pixels are a unit.</summary>
+/// <summary>The editor, driven through the player's commands. 76.8 screen pixels are a unit.</summary>
 public class EditorTests
 {
 	static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
@@ -35,7 +35,7 @@ public class EditorTests
 	static bool GizmosShown(int box) { return Boxes()[box].transform.FindChild("RotLeftGizmo").GetComponent<MeshRenderer>().enabled; }
 
 	[Fact]
-	public void E1_PlaceABoxSnappedAndCounted()
+	public void PlaceABoxSnappedAndCounted()
 	{
 		Play.Start("Editor");
 		Place(2, 666, 461);
@@ -48,7 +48,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E2_TapTogglesGizmosAndThePlayAreaUnselects()
+	public void TapTogglesGizmosAndThePlayAreaUnselects()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -62,7 +62,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E3_DragMovesSnappedAndSelectionMovesTogether()
+	public void DragMovesSnappedAndSelectionMovesTogether()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -78,7 +78,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E4_RotateHandleRefusesFoldsAndEasesTo45()
+	public void RotateHandleRefusesFoldsAndEasesTo45()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -94,7 +94,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E5_TextureTapRetexturesAndHoldPlaces()
+	public void TextureTapRetexturesAndHoldPlaces()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -107,7 +107,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E6_ResizeTheSelected()
+	public void ResizeTheSelected()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -125,7 +125,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E7_RemoveBoxDeletesTheSelectedWithParticles()
+	public void RemoveBoxDeletesTheSelectedWithParticles()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -137,7 +137,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E8_UndoReturnsToTheCacheOrABlankScene()
+	public void UndoReturnsToTheCacheOrABlankScene()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -151,7 +151,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E9_PhysicsDropsTheHalvesAndBackRestores()
+	public void PhysicsDropsTheHalvesAndBackRestores()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -164,7 +164,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E10_ThreeDViewReflectsOrbitsAndCycles()
+	public void ThreeDViewReflectsOrbitsAndCycles()
 	{
 		Play.Start("Editor");
 		Call("switch3D");
@@ -196,7 +196,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E11_ZoomEasesWithinItsLimitsAndMasksFollow()
+	public void ZoomEasesWithinItsLimitsAndMasksFollow()
 	{
 		Play.Start("Editor");
 		Camera camera = Play.Get<Camera>("Main Camera");
@@ -218,7 +218,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E2_AGizmoGivenItsBoxStillTaps()
+	public void AGizmoGivenItsBoxStillTaps()
 	{
 		Play.Start("Editor");
 		GameObject prefab = Play.Get<GameEditorLogic>("GameLogic").qboxInst;
@@ -230,7 +230,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E12_DraggingThePlayAreaPansTheCamera()
+	public void DraggingThePlayAreaPansTheCamera()
 	{
 		Play.Start("Editor");
 		Play.Run("mouse 512 384", "send PlayArea OnMouseDown", "mouse 588.8 307.2", "send PlayArea OnMouseDrag");
@@ -241,7 +241,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E13_MusicAndEffectsSwitch()
+	public void MusicAndEffectsSwitch()
 	{
 		Play.Start("Editor");
 		Call("SwitchMusic");
@@ -254,7 +254,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E14_HelpPagesThenTheInterface()
+	public void HelpPagesThenTheInterface()
 	{
 		Play.Start("Editor");
 		Assert.Equal(1f, Player.Find("sp_11").transform.localScale.x);
@@ -269,7 +269,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E15_PanelsSlideAndSidePanelsTakeTurns()
+	public void PanelsSlideAndSidePanelsTakeTurns()
 	{
 		Play.Start("Editor");
 		Play.Run("call UILogic UILogic ShowInterface", "frames 40");
@@ -297,7 +297,7 @@ public class EditorTests
 	static GameObject Row(string label) { return Player.Find("GridMLP").GetComponentsInChildren<UILabel>().First(l => l.text == label).transform.parent.gameObject; }
 
 	[Fact]
-	public void E16_SaveAsksThenWritesListsAndClears()
+	public void SaveAsksThenWritesListsAndClears()
 	{
 		Play.Start("Editor");
 		Place(2, 666, 461);
@@ -314,7 +314,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E17_ARowOpensASavedOrAnIncludedModelCentred()
+	public void ARowOpensASavedOrAnIncludedModelCentred()
 	{
 		Play.Start("Editor");
 		Place(1, 666, 461);
@@ -328,7 +328,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E18_DeleteButtonConfirmsThenDeletesFileAndRow()
+	public void DeleteButtonConfirmsThenDeletesFileAndRow()
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
@@ -341,7 +341,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E19_FindCentresTheLastRowWithTheFirstLetter()
+	public void FindCentresTheLastRowWithTheFirstLetter()
 	{
 		Play.Start("Editor");
 		UICenterOnChild center = Play.Get<UICenterOnChild>("GridMLP");
@@ -358,7 +358,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E20_GoBackCachesAndTheEditorRestores()
+	public void GoBackCachesAndTheEditorRestores()
 	{
 		Play.Start("Editor");
 		Place(3, 666, 461);
@@ -369,7 +369,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E21_CapturedTexturesListAndSurviveUndoSaveAndOpen()
+	public void CapturedTexturesListAndSurviveUndoSaveAndOpen()
 	{
 		Play.Start("Capture");
 		Play.Run("call CaptureLogic CaptureLogic CapturePressed", "load Editor", "frames 2");

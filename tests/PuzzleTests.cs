@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The puzzle's jobs P1–P6 and the credits M2. Level 1's two spots are at (-1.995, 0) and (-0.995, 0).</summary>
+/// <summary>The puzzle and the credits. Level 1's two spots are at (-1.995, 0) and (-0.995, 0).</summary>
 public class PuzzleTests
 {
 	static string Count() { return Play.Get<UILabel>("Count").text; }
@@ -25,7 +25,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void P1_TheListPreviewsWithItsObjectiveAndLocks()
+	public void TheListPreviewsWithItsObjectiveAndLocks()
 	{
 		Play.Start("PuzzleQBoxScene");
 		Assert.Equal("level10", Play.Get<UILabel>("ItemLevel(Clone)#9/LevelName").text);
@@ -36,7 +36,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void P2_PlayListsThePiecesSizesTheAreaAndCountsTheSpots()
+	public void PlayListsThePiecesSizesTheAreaAndCountsTheSpots()
 	{
 		StartLevel(0);
 		Assert.Equal(2, Pieces());
@@ -46,7 +46,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void P3_APieceFollowsSnapsReturnsAndRedrags()
+	public void APieceFollowsSnapsReturnsAndRedrags()
 	{
 		StartLevel(0);
 		// With no piece in hand the add button changes nothing.
@@ -67,7 +67,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void P4_AllFilledWinsSavesStarsAndUnlocks()
+	public void AllFilledWinsSavesStarsAndUnlocks()
 	{
 		StartLevel(0);
 		PuzzleData.currentLevel = 1;
@@ -88,7 +88,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void P5_HelpPlacesAPieceForALifeAndPastZeroLoses()
+	public void HelpPlacesAPieceForALifeAndPastZeroLoses()
 	{
 		StartLevel(5);
 		Play.Run("call PuzzleQBoxLogic PuzzleQBoxLogic AskForHelp", "frames 1");
@@ -103,7 +103,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void P6_HelpShowsThePanelGoBackLeavesAndTheAreaTaps()
+	public void HelpShowsThePanelGoBackLeavesAndTheAreaTaps()
 	{
 		StartLevel(0);
 		Assert.True(Engine.Send(Player.Find("PlayArea"), "OnMouseDown", null));
@@ -118,7 +118,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void M2_CreditsScrollAndLoopAndAClickLeaves()
+	public void CreditsScrollAndLoopAndAClickLeaves()
 	{
 		Play.Start("Credits");
 		UILabel title = Play.Get<UILabel>("line_3");

@@ -278,11 +278,11 @@ public class AngryQBoxLogic : MonoBehaviour
 		currentLevelName = goCentered.GetComponent<ItemLevelLogic>().GetLevelName();
 		
 		JSONArray json;
-		TextAsset jasonLvl;
-		jasonLvl = Resources.Load<TextAsset>("Levels/"+currentLevelName);
+		TextAsset textLevel;
+		textLevel = Resources.Load<TextAsset>("Levels/"+currentLevelName);
 		// The preview is cleared first so boxes from the previously centred level do not remain.
 		smoBoxPanel.Clear();
-		json = JSON.Parse(jasonLvl.text).AsArray;
+		json = JSON.Parse(textLevel.text).AsArray;
 		
 		foreach(JSONClass jo in json)
 		{
@@ -302,10 +302,10 @@ public class AngryQBoxLogic : MonoBehaviour
 		RemoveBoxes();
 		GameObject qbox;
 		JSONArray json;
-		TextAsset jasonLvl;
-		jasonLvl = Resources.Load<TextAsset>("Levels/"+currentLevelName);
+		TextAsset textLevel;
+		textLevel = Resources.Load<TextAsset>("Levels/"+currentLevelName);
 		
-		json = JSON.Parse(jasonLvl.text).AsArray;
+		json = JSON.Parse(textLevel.text).AsArray;
 		foreach(JSONClass jo in json)
 		{	
 			qbox = Instantiate(qboxInst) as GameObject;

@@ -501,8 +501,8 @@ public class GameEditorLogic : MonoBehaviour
 	public void HideHelp ()
 	{
 		Action<string[], int> Set = delegate(string[] list, int value) {
-			foreach (string i in list) {
-				GameObject.Find (i).transform.localScale = new Vector3 (value, value, value);
+			foreach (string objectName in list) {
+				GameObject.Find (objectName).transform.localScale = new Vector3 (value, value, value);
 			}
 		};
 		this.helpAdvance = this.helpAdvance + 1;

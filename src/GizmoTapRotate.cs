@@ -73,8 +73,8 @@ public class GizmoTapRotate : MonoBehaviour {
 			// SetChildGizmosEnabled turned the handle off.
 			if (meshRenderer.enabled && !rotateAll){
 
-				Vector3 curScreenMouse 	= 	Camera.main.ScreenToWorldPoint(Input.mousePosition);
-				Quaternion wantedRotation = Quaternion.LookRotation(parentHinge.transform.position - curScreenMouse, Vector3.back);
+				Vector3 curMouseWorld 	= 	Camera.main.ScreenToWorldPoint(Input.mousePosition);
+				Quaternion wantedRotation = Quaternion.LookRotation(parentHinge.transform.position - curMouseWorld, Vector3.back);
 
 
 				validRotation = parentHinge.transform.rotation;

@@ -21,13 +21,13 @@ public class Hinge : MonoBehaviour {
 		{
 			// Multiplying by 3 makes progress reach 1 after 0.333 seconds, where it is clamped and
 			// easing stops.
-			float deltaTime = (Time.time - startLerp) * 3;
-			if (deltaTime > 1)
+			float progress = (Time.time - startLerp) * 3;
+			if (progress > 1)
 			{
-				deltaTime = 1;
+				progress = 1;
 				lerping = false;
 			}
-			transform.localEulerAngles = Vector3.Lerp(startAngle, endAngle, deltaTime);
+			transform.localEulerAngles = Vector3.Lerp(startAngle, endAngle, progress);
 		}
 	}
 

@@ -43,12 +43,12 @@ public class ItemLevelLogic : MonoBehaviour {
 		}
 		
 		// Poner las cajas en dorado
-		public void SetGoldenQBox(int i)
+		public void SetGoldenQBox(int stars)
 		{
-			// i is the star count from 0 to 3. Box k turns gold when i is at least k.
-			this.transform.FindChild("GoldZone").FindChild("GoldBox1").FindChild("Gold").gameObject.GetComponent<UISprite>().enabled=(i>0);
-			this.transform.FindChild("GoldZone").FindChild("GoldBox2").FindChild("Gold").gameObject.GetComponent<UISprite>().enabled=(i>1);
-			this.transform.FindChild("GoldZone").FindChild("GoldBox3").FindChild("Gold").gameObject.GetComponent<UISprite>().enabled=(i>2);
+			// stars runs from 0 to 3. Box k turns gold when stars is at least k.
+			this.transform.FindChild("GoldZone").FindChild("GoldBox1").FindChild("Gold").gameObject.GetComponent<UISprite>().enabled=(stars>0);
+			this.transform.FindChild("GoldZone").FindChild("GoldBox2").FindChild("Gold").gameObject.GetComponent<UISprite>().enabled=(stars>1);
+			this.transform.FindChild("GoldZone").FindChild("GoldBox3").FindChild("Gold").gameObject.GetComponent<UISprite>().enabled=(stars>2);
 		}
 		
 		

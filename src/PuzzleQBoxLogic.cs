@@ -221,12 +221,12 @@ public class PuzzleQBoxLogic : MonoBehaviour {
         TextAsset textLevel = Resources.Load<TextAsset>("Puzzles/" + currentLevelName);
         smoBoxPanel.Clear();
         smoBoxObjective.Clear();
-        JSONArray scores = JSON.Parse(textLevel.text).AsArray;
+        JSONArray nodes = JSON.Parse(textLevel.text).AsArray;
         // Each JSON entry is drawn twice, once in the preview panel and once in the goal panel.
-        foreach (JSONClass score in scores)
+        foreach (JSONClass node in nodes)
         {           
-            smoBoxPanel.AddBox(score["positionx"].AsFloat, score["positiony"].AsFloat, score["hinge1Angle"].AsFloat, score["hinge2Angle"].AsFloat, score["scale"].AsInt );
-            smoBoxObjective.AddBox(score["positionx"].AsFloat, score["positiony"].AsFloat, score["hinge1Angle"].AsFloat, score["hinge2Angle"].AsFloat, score["scale"].AsInt);
+            smoBoxPanel.AddBox(node["positionx"].AsFloat, node["positiony"].AsFloat, node["hinge1Angle"].AsFloat, node["hinge2Angle"].AsFloat, node["scale"].AsInt );
+            smoBoxObjective.AddBox(node["positionx"].AsFloat, node["positiony"].AsFloat, node["hinge1Angle"].AsFloat, node["hinge2Angle"].AsFloat, node["scale"].AsInt);
 
         }
 

@@ -14,7 +14,6 @@ namespace SimpleJSON
 		public virtual JSONNode this[string key] { get { return null; } set { } }
 		public virtual JSONNode this[int index] { get { return null; } set { } }
 		public virtual string Value { get { return ""; } set { } }
-		public virtual int Count { get { return 0; } }
 		public virtual void Add(JSONNode item) { }
 		public virtual IEnumerator GetEnumerator() { yield break; }
 		public JSONArray AsArray { get { return this as JSONArray; } }
@@ -44,7 +43,6 @@ namespace SimpleJSON
 	{
 		string value;
 		bool number;
-		public JSONData(string value) : this(value, false) { }
 		internal JSONData(string value, bool number) { this.value = value; this.number = number; }
 		public override string Value { get { return value; } set { this.value = value; number = false; } }
 		internal override void SetNumber(string n) { value = n; number = true; }
@@ -55,7 +53,6 @@ namespace SimpleJSON
 	{
 		readonly List<JSONNode> items = new List<JSONNode>();
 		public override JSONNode this[int index] { get { return items[index]; } set { items[index] = value; } }
-		public override int Count { get { return items.Count; } }
 		public override void Add(JSONNode item) { items.Add(item); }
 		public override IEnumerator GetEnumerator() { return items.GetEnumerator(); }
 		public override string ToString() { return "[ " + string.Join(", ", items) + " ]"; }
@@ -87,7 +84,6 @@ namespace SimpleJSON
 			}
 		}
 
-		public override int Count { get { return items.Count; } }
 		public override IEnumerator GetEnumerator() { return items.Select(p => p.Value).GetEnumerator(); }
 		public override string ToString() { return "{" + string.Join(", ", items.Select(p => Quote(p.Key) + ":" + p.Value.ToString())) + "}"; }
 	}

@@ -275,7 +275,6 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public bool isPlaying;
 		public void Play() { isPlaying = true; }
 		public void Pause() { isPlaying = false; }

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 	public class YieldInstruction { }
 	public class Coroutine : YieldInstruction { }
-	public class AsyncOperation : YieldInstruction { public bool isDone = true; }
+	public class AsyncOperation : YieldInstruction { }
 
 	public class WaitForSeconds : YieldInstruction
 	{

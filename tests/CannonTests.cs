@@ -10,7 +10,6 @@ public class CannonTests
 	static void PressPlay(int frames) { Play.Run("call GameLogic AngryQBoxLogic PlayPressed", "frames " + frames); }
 	static void Fire(int frames) { Play.Run("down", "frames 1", "up", "frames " + frames); }
 	static void Aim(float angle) { Player.Find("Cannon").transform.localEulerAngles = new Vector3(0, 0, angle); }
-	static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
 	static float CameraX() { return Player.Find("Main Camera").transform.position.x; }
 	static bool Gold(string path) { return Player.Find(path + "/Gold").activeSelf; }
 	static SimpleJSON.JSONNode Saved() { return SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Play.Data, "LevelData.dat"))); }
@@ -18,7 +17,7 @@ public class CannonTests
 	/// <summary>Breaks level 1's two boxes, the first made, as a hard hit does.</summary>
 	static void BreakTargets()
 	{
-		foreach (GameObject box in Boxes().Take(2).ToList())
+		foreach (GameObject box in Play.Boxes().Take(2).ToList())
 			Play.Get<AngryQBoxLogic>("GameLogic").DestroyBox(box);
 		Play.Run("frames 1");
 	}
@@ -55,12 +54,12 @@ public class CannonTests
 		Assert.InRange(CameraX(), 4f, 8f);
 		Play.Run("frames 110");
 		Assert.Equal(0f, CameraX(), 3);
-		Assert.Equal(12f, Boxes().Min(b => b.transform.position.x), 3);
-		Assert.Equal(-7f, Boxes().Min(b => b.transform.FindChild("Hinge1").FindChild("Triangle1").GetComponent<PolygonCollider2D>().bounds.min.y), 3);
+		Assert.Equal(12f, Play.Boxes().Min(b => b.transform.position.x), 3);
+		Assert.Equal(-7f, Play.Boxes().Min(b => b.transform.FindChild("Hinge1").FindChild("Triangle1").GetComponent<PolygonCollider2D>().bounds.min.y), 3);
 		Assert.True(Gold("Live1") && Gold("Live2") && Gold("Live3"));
 		Assert.False(Player.Find("Panel").activeSelf);
 		Fire(1);
-		Assert.Equal(3, Boxes().Length);
+		Assert.Equal(3, Play.Boxes().Length);
 	}
 
 	[Fact]
@@ -69,7 +68,7 @@ public class CannonTests
 		StartLevel1();
 		Aim(60);
 		Fire(0);
-		GameObject shot = Boxes().Last();
+		GameObject shot = Play.Boxes().Last();
 		Assert.Equal("black", shot.GetComponent<MainBoxDummy>().transform.FindChild("Hinge1").FindChild("Triangle1").renderer.sharedMaterial.name);
 		Vector2 velocity = shot.transform.FindChild("Hinge1").FindChild("Triangle1").rigidbody2D.velocity;
 		Assert.Equal(60f, Mathf.Atan2(velocity.y, velocity.x) * Mathf.Rad2Deg, 0);
@@ -85,7 +84,7 @@ public class CannonTests
 	{
 		StartLevel1();
 		Fire(40);
-		Assert.Single(Boxes());
+		Assert.Single(Play.Boxes());
 		Assert.True(Player.Find("ParticleQbox(Clone)"));
 		Assert.Equal("Level clear!", Play.Get<UILabel>("WinPanel/Label").text);
 		Assert.Equal(3, Saved()["level1"].AsInt);
@@ -118,7 +117,7 @@ public class CannonTests
 		BreakTargets();
 		Play.Run("frames 40");
 		Fire(1);
-		Assert.Single(Boxes());
+		Assert.Single(Play.Boxes());
 		Assert.True(Player.Find("WinPanel").activeSelf);
 	}
 

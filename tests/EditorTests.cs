@@ -6,8 +6,7 @@ using Xunit;
 /// <summary>The editor, driven through the player's commands. 76.8 screen pixels are a unit.</summary>
 public class EditorTests
 {
-	static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
-	static MainBox Box(int i = 0) { return Boxes()[i].GetComponent<MainBox>(); }
+	static MainBox Box(int i = 0) { return Play.Boxes()[i].GetComponent<MainBox>(); }
 	static string Count(int size) { return Player.Find("GridSP").transform.GetChild(size).FindChild("Count").GetComponent<UILabel>().text; }
 	static void Call(string method, string args = "") { Play.Run("call GameLogic GameEditorLogic " + method + " " + args, "frames 1"); }
 
@@ -32,18 +31,18 @@ public class EditorTests
 		Engine.Frame();
 	}
 
-	static bool GizmosShown(int box) { return Boxes()[box].transform.FindChild("RotLeftGizmo").GetComponent<MeshRenderer>().enabled; }
+	static bool GizmosShown(int box) { return Play.Boxes()[box].transform.FindChild("RotLeftGizmo").GetComponent<MeshRenderer>().enabled; }
 
 	[Fact]
 	public void PlaceABoxSnappedAndCounted()
 	{
 		Play.Start("Editor");
 		Place(2, 666, 461);
-		Assert.Equal(new Vector3(1.5f, 1.5f, -0.2f), Boxes()[0].transform.position);
+		Assert.Equal(new Vector3(1.5f, 1.5f, -0.2f), Play.Boxes()[0].transform.position);
 		Assert.Equal("1", Count(2));
 		Assert.Equal(1.5f - 1.99f / 2 - 0.5f, Player.Find("suelo").transform.position.y, 3);
 		Place(0, 1020, 400);
-		Assert.Single(Boxes());
+		Assert.Single(Play.Boxes());
 		Assert.Equal("0", Count(0));
 	}
 
@@ -73,8 +72,8 @@ public class EditorTests
 		Call("switchSelectionMode");
 		string move = "qBox(Clone)#0/Hinge1/Triangle1/Move1Collider";
 		Play.Run("mouse 666 461", "send " + move + " OnMouseDown", "frames 20", "mouse 750 461", "send " + move + " OnMouseDrag", "frames 1", "send " + move + " OnMouseUp", "frames 1");
-		Near(new Vector3(2.6f, 1.5f, 0), Boxes()[0].transform.position);
-		Near(new Vector3(0.6f, 1.5f, 0), Boxes()[1].transform.position);
+		Near(new Vector3(2.6f, 1.5f, 0), Play.Boxes()[0].transform.position);
+		Near(new Vector3(0.6f, 1.5f, 0), Play.Boxes()[1].transform.position);
 	}
 
 	[Fact]
@@ -82,7 +81,7 @@ public class EditorTests
 	{
 		Play.Start("Editor");
 		Place(0, 666, 461);
-		Transform hinge2 = Boxes()[0].transform.FindChild("Hinge2");
+		Transform hinge2 = Play.Boxes()[0].transform.FindChild("Hinge2");
 		string gizmo = "qBox(Clone)/RotRightGizmo";
 		Play.Run("frames 30", "send " + gizmo + " OnMouseDown", "mouse 800 461", "send " + gizmo + " OnMouseDrag");
 		Assert.Equal(0f, hinge2.localEulerAngles.z, 2);
@@ -90,7 +89,7 @@ public class EditorTests
 		Assert.Equal(270f, hinge2.localEulerAngles.z, 2);
 		Play.Run("call qBox(Clone) MainBox NextRotation true", "frames 30");
 		Assert.Equal(0f, hinge2.localEulerAngles.z, 2);
-		Assert.Equal(90f, Boxes()[0].transform.FindChild("Hinge1").localEulerAngles.z, 2);
+		Assert.Equal(90f, Play.Boxes()[0].transform.FindChild("Hinge1").localEulerAngles.z, 2);
 	}
 
 	[Fact]
@@ -101,9 +100,9 @@ public class EditorTests
 		Play.Run("send ItemTexture(Clone)#4 OnPress true", "send ItemTexture(Clone)#4 OnPress false", "frames 1");
 		Assert.Equal("tex_1", Box().GetSerializableData().material);
 		Play.Run("mouse 300 300", "down", "send ItemTexture(Clone)#2 OnPress true", "frames 15", "up", "frames 1", "send ItemTexture(Clone)#2 OnPress false");
-		Assert.Equal(2, Boxes().Length);
+		Assert.Equal(2, Play.Boxes().Length);
 		Assert.Equal("basic_red", Box(1).GetSerializableData().material);
-		Assert.StartsWith("basic_red", Boxes()[1].transform.FindChild("Hinge1").FindChild("Triangle1").renderer.sharedMaterial.name);
+		Assert.StartsWith("basic_red", Play.Boxes()[1].transform.FindChild("Hinge1").FindChild("Triangle1").renderer.sharedMaterial.name);
 	}
 
 	[Fact]
@@ -113,7 +112,7 @@ public class EditorTests
 		Place(0, 666, 461);
 		Call("AddSize");
 		Assert.Equal(1, Box().GetSize());
-		Assert.Equal(-0.1f, Boxes()[0].transform.position.z, 3);
+		Assert.Equal(-0.1f, Play.Boxes()[0].transform.position.z, 3);
 		Call("SubstractSize");
 		Call("SubstractSize");
 		Assert.Equal(0, Box().GetSize());
@@ -121,7 +120,7 @@ public class EditorTests
 		Tap(0);
 		Call("AddBoxSize3Pressed");
 		Assert.Equal(3, Box().GetSize());
-		Assert.Equal(2f, Boxes()[0].transform.localScale.x);
+		Assert.Equal(2f, Play.Boxes()[0].transform.localScale.x);
 	}
 
 	[Fact]
@@ -132,7 +131,7 @@ public class EditorTests
 		Place(0, 512, 461);
 		Tap(1);
 		Call("RemoveBox");
-		Assert.Single(Boxes());
+		Assert.Single(Play.Boxes());
 		Assert.True(Play.Get<ParticleSystem>("CubeLostParticles").isPlaying);
 	}
 
@@ -142,12 +141,12 @@ public class EditorTests
 		Play.Start("Editor");
 		Place(0, 666, 461);
 		Call("PerformUndo");
-		Assert.Empty(Boxes());
+		Assert.Empty(Play.Boxes());
 		Place(0, 666, 461);
 		Place(1, 512, 461);
 		Call("PerformUndo");
 		Assert.Equal(0, Box().GetSize());
-		Assert.Single(Boxes());
+		Assert.Single(Play.Boxes());
 	}
 
 	[Fact]
@@ -157,10 +156,10 @@ public class EditorTests
 		Place(0, 666, 461);
 		Call("SwitchPhysics");
 		Play.Run("frames 60");
-		Assert.True(Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y < 0);
+		Assert.True(Play.Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y < 0);
 		Call("SwitchPhysics");
-		Assert.Single(Boxes());
-		Assert.Equal(1.995f, Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y, 3);
+		Assert.Single(Play.Boxes());
+		Assert.Equal(1.995f, Play.Boxes()[0].transform.FindChild("Hinge1").FindChild("Triangle1").position.y, 3);
 	}
 
 	[Fact]
@@ -309,7 +308,7 @@ public class EditorTests
 		Save("casa");
 		Assert.Equal(2, SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Play.Data, "casa.txt")))[0]["scale"].AsInt);
 		Assert.NotNull(Row("casa.txt"));
-		Assert.Empty(Boxes());
+		Assert.Empty(Play.Boxes());
 		Assert.Equal("", Play.Get<UILabel>("FileName").text);
 	}
 
@@ -321,10 +320,10 @@ public class EditorTests
 		Save("uno");
 		Open("uno.txt");
 		Assert.Equal(1, Box().GetSize());
-		Assert.Equal(-0.5f, Boxes()[0].transform.position.x, 3);
+		Assert.Equal(-0.5f, Play.Boxes()[0].transform.position.x, 3);
 		Open("Tower");
-		Assert.Equal(3, Boxes().Length);
-		Assert.Equal(270f, Boxes()[2].transform.FindChild("Hinge2").localEulerAngles.z, 2);
+		Assert.Equal(3, Play.Boxes().Length);
+		Assert.Equal(270f, Play.Boxes()[2].transform.FindChild("Hinge2").localEulerAngles.z, 2);
 	}
 
 	[Fact]
@@ -382,7 +381,7 @@ public class EditorTests
 		Call("PerformUndo");
 		Save("foto");
 		Open("foto.txt");
-		Transform box = Boxes()[0].transform;
+		Transform box = Play.Boxes()[0].transform;
 		Assert.Equal("empty1low", box.FindChild("Hinge1").FindChild("Triangle1").renderer.sharedMaterial.name.Replace(" (Instance)", ""));
 		Assert.Equal("empty1up", box.FindChild("Hinge2").FindChild("Triangle2").renderer.sharedMaterial.name.Replace(" (Instance)", ""));
 	}

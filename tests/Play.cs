@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,4 +33,7 @@ public static class Play
 	}
 
 	public static T Get<T>(string path) { return Player.Find(path).GetComponent<T>(); }
+
+	/// <summary>The qBoxes in the scene, in the order they were made.</summary>
+	public static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
 }

@@ -8,8 +8,7 @@ public class PuzzleTests
 {
 	static string Count() { return Play.Get<UILabel>("Count").text; }
 	static int Pieces() { return Player.Find("UI Root/UIMain/Scroll View/Grid").GetComponent<UIGrid>().GetChildList().Count; }
-	static GameObject[] Boxes() { return Engine.Roots.Where(o => o.name == "qBox(Clone)").ToArray(); }
-	static Vector2 At() { Vector3 p = Boxes()[0].transform.position; return new Vector2(Mathf.Round(p.x * 1000) / 1000, Mathf.Round(p.y * 1000) / 1000); }
+	static Vector2 At() { Vector3 p = Play.Boxes()[0].transform.position; return new Vector2(Mathf.Round(p.x * 1000) / 1000, Mathf.Round(p.y * 1000) / 1000); }
 
 	static void StartLevel(int item)
 	{
@@ -42,7 +41,7 @@ public class PuzzleTests
 		Assert.Equal(2, Pieces());
 		Assert.Equal("2", Count());
 		Assert.Equal(2.98f, Player.Find("PlayArea").transform.localScale.x, 3);
-		Assert.Empty(Boxes());
+		Assert.Empty(Play.Boxes());
 	}
 
 	[Fact]
@@ -53,7 +52,7 @@ public class PuzzleTests
 		Play.Run("call GamePuzzleLogic GamePuzzleLogic AddBoxPressed", "frames 1");
 		Drop(3, 3);
 		Assert.Equal(2, Pieces());
-		Assert.Empty(Boxes());
+		Assert.Empty(Play.Boxes());
 		Drop(-0.4f, -0.4f);
 		Assert.Equal(new Vector2(-0.995f, 0), At());
 		Assert.Equal("1", Count());

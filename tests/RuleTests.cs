@@ -67,7 +67,7 @@ public class DataAndBoxRuleTests
 		Player.Find("qBox(Clone)").transform.position = new Vector3(20, 0, 0);
 		Assert.False(logic.CheckBoxInPlayArea());
 		Engine.Frame();
-		Assert.Equal(2, Engine.Roots.Count(o => o.name == "qBox(Clone)"));
+		Assert.Equal(2, Play.Boxes().Length);
 		Assert.True(logic.CheckBoxInPlayArea());
 	}
 
